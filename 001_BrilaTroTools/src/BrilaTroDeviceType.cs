@@ -11,6 +11,20 @@ namespace BrilaTro.Tools
         LactateScoutBT = 3,
         GlucoLine = 4,
         LactateScoutBT5V = 5,
-        ObsteCare = 6
+        ObsteCare = 6,
+        /// <summary>
+        /// Meter types of the data link: the type digit of a meter's ID selects LACTATESCAN (7) or
+        /// LAB_SENSOR (8), the two types whose readings are downloaded.
+        /// </summary>
+        LACTATESCAN = 7,
+        LAB_SENSOR = 8,
+        PRO = 9,
+        SensorDevice = 10,
+        Undefined = 11,
+        SLMobileNode = 12,
+        SLCricNode = 13,
+        SLLabNode = 14,
+        SLAsis = 15,
+        SLSolarNode = 16
     }
 }
