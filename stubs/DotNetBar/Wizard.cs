@@ -163,6 +163,13 @@ namespace DevComponents.DotNetBar
                                    || (page.FinishButtonEnabled == eWizardButtonState.Auto && last);
         }
 
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            SelectedPageIndex = selectedIndex;
+            PerformLayout();
+        }
+
         protected override void OnLayout(LayoutEventArgs levent)
         {
             base.OnLayout(levent);
