@@ -120,26 +120,24 @@ namespace BrilaTro.Tests
 
         private static readonly BlockingCollection<Action> uiWork = new BlockingCollection<Action>();
 
+        static Host()
+        {
+            Thread uiThread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (Action work in uiWork.GetConsumingEnumerable())
+                    work();
+            }) { IsBackground = true };
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.Start();
+        }
+
         /// <summary>
         /// Runs the body on the one UI thread of the tests, as Program.Main gives the forms one;
         /// Mono's WindowsFormsSynchronizationContext posts to the thread that first used it.
         /// </summary>
         public static void Gui(Action body)
         {
-            lock (uiWork)
-            {
-                if (uiThread == null)
-                {
-                    uiThread = new Thread(() =>
-                    {
-                        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                        foreach (Action work in uiWork.GetConsumingEnumerable())
-                            work();
-                    }) { IsBackground = true };
-                    uiThread.SetApartmentState(ApartmentState.STA);
-                    uiThread.Start();
-                }
-            }
             Exception error = null;
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
@@ -160,8 +158,6 @@ namespace BrilaTro.Tests
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
-
-        private static Thread uiThread;
 
         public static bool Pump(Func<bool> condition, int seconds = 20)
         {

@@ -47,7 +47,8 @@ namespace BrilaTro.Tests
         private static void Click(SuperGridControl grid, int row, int column)
         {
             int[] edges = (int[])Host.Call(grid, "ColumnEdges");
-            int y = (grid.PrimaryGrid.Caption.Visible ? 22 : 0) + 22 * (row + 1) + 11;
+            int line = (int)typeof(SuperGridControl).GetField("LineHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            int y = Host.Get<int>(grid, "HeaderTop") + line * (row + 1) + line / 2;
             MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (edges[column] + edges[column + 1]) / 2, y, 0);
             Host.Call(grid, "OnMouseDown", e);
             Host.Call(grid, "OnMouseUp", e);
@@ -88,7 +89,6 @@ namespace BrilaTro.Tests
                 using (FormMain form = new FormMain())
                 {
                     form.Show();
-                    Host.Pump(() => form.Visible);
                     GridPanel grid = Grid(form).PrimaryGrid;
                     Assert.Equal(new[] { "0012326107", "0004125108" }, grid.Rows.Select(r => (string)r.Cells[0].Value));
                     Assert.Equal("Lab Sensor", grid.GetCell(1, 2).Value);
