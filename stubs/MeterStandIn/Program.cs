@@ -9,7 +9,8 @@
  * start;end" (start and end are 0 or 1); it is read anew for each download.
  * "gethmgid" is answered with "puthmgid" and the identity, "getmdata" with "putmdata", 250
  * records of 14 bytes (unused ones all 0xFF), their CRC16 (0xA001) little-endian and two zero
- * bytes. --bad-crc sends a wrong checksum, --drop closes the connection in the middle of the block.
+ * bytes. --bad-crc sends a wrong checksum, --drop falls silent in the middle
+ * of the block, as a meter that leaves the radio's range, until the data link closes the connection.
  */
 using System;
 using System.Globalization;
@@ -82,6 +83,7 @@ namespace MeterStandIn
                             if (drop)
                             {
                                 Send(stream, block.Take(block.Length / 2).ToArray());
+                                while (stream.ReadByte() >= 0) { }
                                 return;
                             }
                             Send(stream, block);

@@ -262,17 +262,19 @@ namespace BrilaTro.Tests
                 });
         }
 
-        [Fact]
-        public void Receive_WrongChecksum_ShowsTheCrcError_AndWritesNothing()
+        [Theory]
+        [InlineData("--bad-crc", "CRC_Error")]
+        [InlineData("--drop", "Transfer_Error")]
+        public void Receive_WrongChecksumOrDroppedConnection_ShowsTheError_AndWritesNothing(string flag, string error)
         {
-            using (Meter meter = new Meter(LabAddress, "BrilaTro BT Adapter", "0004125108412", Reading(1, "2.1"), "--bad-crc"))
+            using (Meter meter = new Meter(LabAddress, "BrilaTro BT Adapter", "0004125108412", Reading(1, "2.1"), flag))
                 Host.Gui(() =>
                 {
                     string folder;
                     using (Dialogs dialogs = new Dialogs(DialogResult.No))
                     using (FormMain form = StartOn(meter, "0004125108", 8, "4.12", out folder))
                     {
-                        Receive(form, Strings.CRC_Error);
+                        Receive(form, Strings.ResourceManager.GetString(error));
                         Assert.Contains(Strings.Data_transmission, dialogs.Captions);
                         Assert.False(File.Exists(Path.Combine(folder, "0004125108.csv")));
                     }
@@ -342,8 +344,10 @@ namespace BrilaTro.Tests
                     tabs.SelectedTab = Host.Get<SuperTabItem>(form, "superTabItemDeviceManagement");
                     Assert.Equal(Strings.HelpTextDeviceManagement, Host.Get<PanelEx>(form, "panelEx1").Text);
 
-                    Host.Get<ButtonItem>(form, "buttonItemExit").Item.PerformClick();
-                    Assert.True(Host.Pump(() => form.IsDisposed));
+                    // Exit from inside the message loop that Program.Main runs, which takes up its quit message.
+                    form.BeginInvoke((Action)(() => Host.Get<ButtonItem>(form, "buttonItemExit").Item.PerformClick()));
+                    Application.Run(form);
+                    Assert.True(form.IsDisposed);
                 }
             });
         }
