@@ -60,8 +60,9 @@ namespace BrilaTro.Tools.Example
 
             var serializer = new Serializer<List<double>>();
             List<double> values = serializer.DeserializeFromXml(storage.GetPath("readings.xml"));
-            serializer.SerializeToXml(storage.GetPath("copy", "readings.xml"), values);
-            Console.WriteLine("Values read back: " + string.Join(" ", serializer.DeserializeFromXml(storage.GetPath("copy", "readings.xml"))));
+            string copy = storage.GetPath("copy", "readings.xml");
+            serializer.SerializeToXml(copy, values);
+            Console.WriteLine("Values read back: " + string.Join(" ", serializer.DeserializeFromXml(copy)));
             Console.WriteLine("Average " + StatisticsUtil.CalculateAverage(values, v => v)
                 + ", minimum " + StatisticsUtil.CalculateMinimum(values, v => v)
                 + ", maximum " + StatisticsUtil.CalculateMaximum(values, v => v)
