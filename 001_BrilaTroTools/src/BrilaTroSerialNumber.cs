@@ -75,7 +75,7 @@ namespace BrilaTro.Tools
             {
                 throw new ArgumentException("Invalid batch number given");
             }
-            if (runningNumber > RunningNumberMax)
+            if (runningNumber < RunningNumberMin || runningNumber > RunningNumberMax)
             {
                 throw new ArgumentException("Invalid running number given");
             }

@@ -73,7 +73,12 @@ namespace BrilaTro.Tools
         /// </summary>
         public static string ToSHAHashString(this string str)
         {
-            byte[] data = shaAlg.ComputeHash(str.ToByteArray());
+            byte[] data;
+            // The one shared hash instance keeps state while it computes, so callers take turns.
+            lock (shaAlg)
+            {
+                data = shaAlg.ComputeHash(str.ToByteArray());
+            }
             return data.ToHexString();
         }
     }

@@ -65,14 +65,14 @@ namespace BrilaTro.Tools
         }
 
         /// <summary>
-        /// Any variance of 1 or less returns 0, not its square root, so e.g. 0.25 yields 0 instead
-        /// of 0.5.
+        /// The square root of the sample variance, e.g. 0.25 yields 0.5. A variance that rounding
+        /// leaves at or below 0 returns 0.
         /// </summary>
         public static double CalculateStandardDeviation<T>(IEnumerable<T> data, Func<T, double> extractNumber)
         {
             var variance = CalculateVariance(data, extractNumber);
 
-            if (variance <= 1)
+            if (variance <= 0)
             {
                 return 0;
             }

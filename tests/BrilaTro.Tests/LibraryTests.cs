@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BrilaTro.Tools;
 using BrilaTro.Tools.Profiler;
 using BrilaTro.Tools.Storage;
@@ -52,6 +53,8 @@ namespace BrilaTro.Tests
             Assert.Equal("00FF", 255.ToHexString(4));
             Assert.Equal(-1, "FFFFFFFF".ToIntFromHex());
             Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", "abc".ToSHAHashString());
+            Assert.All(ParallelEnumerable.Range(0, 2000).Select(i => "abc".ToSHAHashString()).ToArray(),
+                       hash => Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", hash));
             Assert.Throws<ArgumentException>(() => "abc".HexStringToByteArray());
             Assert.Throws<FormatException>(() => "zz".HexStringToByteArray());
         }
@@ -113,7 +116,7 @@ namespace BrilaTro.Tests
         }
 
         [Fact]
-        public void Statistics_AverageRefusesZero_SpreadOfFewValuesIsZero_EmptyExtremesAreBounds()
+        public void Statistics_AverageRefusesZero_SpreadIsTheRootOfTheVariance_EmptyExtremesAreBounds()
         {
             var values = new[] { 1.0, 2, 3, 6 };
             Assert.Equal(3, StatisticsUtil.CalculateAverage(values, v => v));
@@ -121,7 +124,7 @@ namespace BrilaTro.Tests
             Assert.Equal(6, StatisticsUtil.CalculateMaximum(values, v => v));
             Assert.Equal(14.0 / 3, StatisticsUtil.CalculateVariance(values, v => v), 10);
             Assert.Equal(Math.Sqrt(14.0 / 3), StatisticsUtil.CalculateStandardDeviation(values, v => v), 10);
-            Assert.Equal(0, StatisticsUtil.CalculateStandardDeviation(new[] { 1.0, 2 }, v => v));
+            Assert.Equal(Math.Sqrt(0.5), StatisticsUtil.CalculateStandardDeviation(new[] { 1.0, 2 }, v => v), 10);
             Assert.Equal(0, StatisticsUtil.CalculateVariance(new[] { 5.0 }, v => v));
             Assert.ThrowsAny<Exception>(() => StatisticsUtil.CalculateAverage(new[] { 1.0, 0 }, v => v));
             Assert.Equal(double.MinValue, StatisticsUtil.CalculateMaximum(new double[0], v => v));
@@ -140,9 +143,11 @@ namespace BrilaTro.Tests
         }
 
         [Fact]
-        public void Geometry_AddsVectorsToPoints_SubtractsPoints_AndComputesAreas()
+        public void Geometry_AddsVectorsToPoints_SubtractsPoints_ScalesAndDividesIntAndFloatPoints_AndComputesAreas()
         {
             Assert.Equal("(3|5)", (new Point2D<int>(1, 2) + new Vector2D<int>(2, 3)).ToString());
+            Assert.Equal("(3|6)", (new Point2D<int>(2, 4) * 1.5).ToString());
+            Assert.Equal("(1|2)", (new Point2D<float>(2, 4) / 2).ToString());
             Vector3D<int> vector = new Point3D<int>(5, 3, 1) - new Point3D<int>(2, 1, 1);
             Assert.Equal(new[] { 3, 2, 0 }, new[] { vector.X, vector.Y, vector.Z });
             Assert.Equal(3.0, new Area<double>(2, 1.5).ComputeArea());

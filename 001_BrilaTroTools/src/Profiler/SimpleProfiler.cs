@@ -116,7 +116,10 @@ namespace BrilaTro.Tools.Profiler
         {
             // The stopwatch is stopped and zeroed. The next Mark restarts it.
             this.stopwatch.Stop();
-            this.marks.Clear();
+            lock (this.syncRoot)
+            {
+                this.marks.Clear();
+            }
             this.stopwatch.Reset();
         }
 
@@ -129,24 +132,27 @@ namespace BrilaTro.Tools.Profiler
             // line. A Stop without a matching Start is left out. Example: Start "load" at 10 ms
             // and Stop "load" at 35 ms print "load @ 10 ms for 25 ms".
             var sb = new StringBuilder();
-            for (int i = 0; i < this.marks.Count; i++)
+            lock (this.syncRoot)
             {
-                ProfilerMark mark = this.marks[i];
-                switch(mark.Type)
+                for (int i = 0; i < this.marks.Count; i++)
                 {
-                    case ProfilerMarkType.Default:
-                        // mark name + elapsed ms
-                        sb.AppendLine(string.Format("{0} @ {1} ms",mark.Name,mark.ElapsedMilliseconds));         
-                        break;
-                    case ProfilerMarkType.Stop:
-                        // mark name + elapsed ms + duration since corresponding start
-                        ProfilerMark start = FindStart(i, mark);
-                        long duration = ComputeDuration(start, mark);
-                        if (start != null)
-                        {
-                            sb.AppendLine(string.Format("{0} @ {1} ms for {2} ms",mark.Name,start.ElapsedMilliseconds,duration));
-                        }
-                        break;
+                    ProfilerMark mark = this.marks[i];
+                    switch(mark.Type)
+                    {
+                        case ProfilerMarkType.Default:
+                            // mark name + elapsed ms
+                            sb.AppendLine(string.Format("{0} @ {1} ms",mark.Name,mark.ElapsedMilliseconds));         
+                            break;
+                        case ProfilerMarkType.Stop:
+                            // mark name + elapsed ms + duration since corresponding start
+                            ProfilerMark start = FindStart(i, mark);
+                            long duration = ComputeDuration(start, mark);
+                            if (start != null)
+                            {
+                                sb.AppendLine(string.Format("{0} @ {1} ms for {2} ms",mark.Name,start.ElapsedMilliseconds,duration));
+                            }
+                            break;
+                    }
                 }
             }
             Console.Write(sb);
@@ -177,7 +183,10 @@ namespace BrilaTro.Tools.Profiler
         {
             get
             {
-                return this.marks.ToArray();
+                lock (this.syncRoot)
+                {
+                    return this.marks.ToArray();
+                }
             }
         }
         #endregion

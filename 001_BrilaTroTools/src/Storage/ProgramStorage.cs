@@ -72,15 +72,17 @@ namespace BrilaTro.Tools.Storage
                 string[] files = subStorage.Files;
                 foreach (string file in files) 
                 {
-                    Stream fileStream = subStorage.GetFileAsStream(file);
-                    string outFilename = Path.Combine(this.StorageDir, file);
-                    FileInfo outFileData = new FileInfo(outFilename);
-                    if(!outFileData.Exists || force)
+                    using (Stream fileStream = subStorage.GetFileAsStream(file))
                     {
-                        Directory.CreateDirectory(outFileData.DirectoryName);
-                        using (Stream outFile = File.Create(outFilename))
+                        string outFilename = Path.Combine(this.StorageDir, file);
+                        FileInfo outFileData = new FileInfo(outFilename);
+                        if(!outFileData.Exists || force)
                         {
-                            CopyStream(fileStream, outFile);
+                            Directory.CreateDirectory(outFileData.DirectoryName);
+                            using (Stream outFile = File.Create(outFilename))
+                            {
+                                CopyStream(fileStream, outFile);
+                            }
                         }
                     }
                 }

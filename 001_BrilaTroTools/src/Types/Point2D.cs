@@ -49,22 +49,23 @@ namespace BrilaTro.Tools.Types
         }
 
         /// <summary>
-        /// With T as int, X * size yields a double, and passing it to the constructor throws at run
-        /// time since dynamic does no implicit narrowing.
+        /// X * size yields a double, which is cast back to T, so with T as int the product is
+        /// truncated toward zero.
         /// </summary>
         public static Point2D<T> operator *(Point2D<T> point, Double size)
         {
             dynamic a = point;
-            return new Point2D<T>(a.X * size, a.Y * size);
+            return new Point2D<T>((T)(a.X * size), (T)(a.Y * size));
         }
 
         /// <summary>
-        /// A size of zero gives infinity or NaN for floating T.
+        /// The double quotient is cast back to T like the product. A size of zero gives infinity
+        /// or NaN for floating T.
         /// </summary>
         public static Point2D<T> operator /(Point2D<T> point, Double size)
         {
             dynamic a = point;
-            return new Point2D<T>(a.X / size, a.Y / size);
+            return new Point2D<T>((T)(a.X / size), (T)(a.Y / size));
         }
 
         public Point2D<T> Add(Vector2D<T> vector) { return this + vector; }
