@@ -69,10 +69,12 @@ namespace BrilaTro.LSDataLink
             // before the wizard finishes.
             System.Threading.Thread.Sleep(2000);
             // Runs the Finish handler through InvokeIfRequired, so DialogResult is set and the
-            // settings are saved just as if Finish had been clicked.
+            // settings are saved just as if Finish had been clicked, unless Cancel or Back was
+            // pressed meanwhile.
             this.InvokeIfRequired(new MethodInvoker(() =>
             {
-                wizardPageSearching_FinishButtonClick(this, new CancelEventArgs(false));
+                if (!cancel)
+                    wizardPageSearching_FinishButtonClick(this, new CancelEventArgs(false));
             }));
         }
 
@@ -220,6 +222,9 @@ namespace BrilaTro.LSDataLink
                 // get id and type of each device !!
                 foreach (BrilaTroBluetoothDevice device in btDeviceList)
                 {
+                    if (cancel)
+                        return;
+
                     // Both the retry flag and the count are reset for each device, so every device
                     // gets its own attempts.
                     retry = false;

@@ -1235,56 +1235,58 @@ namespace BrilaTro.LSDataLink
               LSData data = null;
 
               // Opened only after the existing IDs are read, so the reader is closed before the
-              // same file is appended to.
-              StreamWriter sw1 = File.AppendText(directory + @"\" + filename);
-
-              // Get Data from device
-              List<LSData> tempList = new List<LSData>();
-              // Reads a fixed 250 records, each at offset i * LSData.BinLength in the data held by
-              // slBluetoothDevice; for example, record 3 starts at 3 * BinLength.
-              for (int i = 0; i < 250; i++)
+              // same file is appended to. The using closes the writer, and so keeps the rows
+              // written, also when a record fails below.
+              using (StreamWriter sw1 = File.AppendText(directory + @"\" + filename))
               {
-                  data = new LSData();
-                  data.BinData = slBluetoothDevice.LSGetBinMData(i * LSData.BinLength);
-                  tempList.Add(data);
-              }
-
-              // Sorting by Id writes new rows in measurement-number order, whatever order the
-              // device stored them in.
-              var sortedList = tempList.OrderBy(a => a.Id).ToArray();
-
-              for (int i = 0; i < sortedList.Length; i++)
-              {
-                  LSData tempData = sortedList[i];
-                  // Empty records are skipped, so unused memory slots produce no row.
-                  if (!tempData.IsEmpty)
+                  // Get Data from device
+                  List<LSData> tempList = new List<LSData>();
+                  // Reads a fixed 250 records, each at offset i * LSData.BinLength in the data held by
+                  // slBluetoothDevice; for example, record 3 starts at 3 * BinLength.
+                  for (int i = 0; i < 250; i++)
                   {
-                      // Folds the running Id into the range 1 to 250: Id 37 gives 37, Id 250 gives
-                      // 250 (remainder 0 maps to 250), and Id 251 gives 1.
-                      int position = tempData.Id%250 == 0 ? 250 : tempData.Id%250;
-                      if (!ids.Contains(tempData.Id))
-                      {
-                          // MID,Memory Position,Date,Time,Lactate value,Measurement type
-                          string output =
-                              tempData.Id.ToString("00000") + ";" +
-                              position.ToString("000") + ";" +
-                              tempData.TimeDate.Date.ToShortDateString() + ";" +
-                              tempData.TimeDate.ToString("HH:mm:ss") + ";" +
-                              tempData.LactateValue.ToString("0.0") + ";" +
-                              tempData.MeasurementType;
+                      data = new LSData();
+                      data.BinData = slBluetoothDevice.LSGetBinMData(i * LSData.BinLength);
+                      tempList.Add(data);
+                  }
 
-                          // Fields are joined with ';', so a comma decimal separator from the
-                          // current culture stays inside the lactate field. The Id is padded to
-                          // five digits (37 becomes 00037), which int.Parse reads back as 37 on
-                          // the next run.
-                          sw1.WriteLine(output);
-                          imported++;
+                  // Sorting by Id writes new rows in measurement-number order, whatever order the
+                  // device stored them in.
+                  var sortedList = tempList.OrderBy(a => a.Id).ToArray();
+
+                  for (int i = 0; i < sortedList.Length; i++)
+                  {
+                      LSData tempData = sortedList[i];
+                      // Empty records are skipped, so unused memory slots produce no row.
+                      if (!tempData.IsEmpty)
+                      {
+                          // Folds the running Id into the range 1 to 250: Id 37 gives 37, Id 250 gives
+                          // 250 (remainder 0 maps to 250), and Id 251 gives 1.
+                          int position = tempData.Id%250 == 0 ? 250 : tempData.Id%250;
+                          if (!ids.Contains(tempData.Id))
+                          {
+                              // MID,Memory Position,Date,Time,Lactate value,Measurement type
+                              string output =
+                                  tempData.Id.ToString("00000") + ";" +
+                                  position.ToString("000") + ";" +
+                                  tempData.TimeDate.Date.ToShortDateString() + ";" +
+                                  tempData.TimeDate.ToString("HH:mm:ss") + ";" +
+                                  tempData.LactateValue.ToString("0.0") + ";" +
+                                  tempData.MeasurementType;
+
+                              // Fields are joined with ';', so a comma decimal separator from the
+                              // current culture stays inside the lactate field. The Id is padded to
+                              // five digits (37 becomes 00037), which int.Parse reads back as 37 on
+                              // the next run.
+                              sw1.WriteLine(output);
+                              imported++;
+                          }
                       }
                   }
-              }
 
-              // Closing the writer flushes the appended rows to disk.
-              sw1.Close();
+                  // Closing the writer flushes the appended rows to disk.
+                  sw1.Close();
+              }
 
           }
           catch (Exception e)

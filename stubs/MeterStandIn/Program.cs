@@ -2,7 +2,7 @@
  * Stand-in for a lactate meter, which is a device: it listens on a TCP port of this machine and
  * answers the meter protocol that the data link speaks over its Bluetooth serial link.
  *
- *   MeterStandIn <port> <identity> <readings file> [--bad-crc] [--drop]
+ *   MeterStandIn <port> <identity> <readings file> [--bad-crc] [--drop] [--close]
  *
  * identity: the 10-character device ID (character 9 is the type digit) and 3 firmware digits.
  * readings file: one reading a line, "number;lactate;temperature;yyyy-MM-dd HH:mm:ss;state;type;
@@ -10,7 +10,8 @@
  * "gethmgid" is answered with "puthmgid" and the identity, "getmdata" with "putmdata", 250
  * records of 14 bytes (unused ones all 0xFF), their CRC16 (0xA001) little-endian and two zero
  * bytes. --bad-crc sends a wrong checksum, --drop falls silent in the middle
- * of the block, as a meter that leaves the radio's range, until the data link closes the connection.
+ * of the block, as a meter that leaves the radio's range, until the data link closes the connection;
+ * --close closes the connection in the middle of the block, as a meter that is switched off.
  */
 using System;
 using System.Globalization;
@@ -33,18 +34,20 @@ namespace MeterStandIn
         static string readingsFile;
         static bool badCrc;
         static bool drop;
+        static bool close;
 
         static int Main(string[] args)
         {
             if (args.Length < 3 || args[1].Length != 13)
             {
-                Console.Error.WriteLine("usage: MeterStandIn <port> <identity: 10-char ID + 3 firmware digits> <readings file> [--bad-crc] [--drop]");
+                Console.Error.WriteLine("usage: MeterStandIn <port> <identity: 10-char ID + 3 firmware digits> <readings file> [--bad-crc] [--drop] [--close]");
                 return 2;
             }
             identity = args[1];
             readingsFile = args[2];
             badCrc = args.Contains("--bad-crc");
             drop = args.Contains("--drop");
+            close = args.Contains("--close");
 
             TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
             listener.Start();
@@ -80,10 +83,10 @@ namespace MeterStandIn
                         {
                             byte[] block = BuildBlock(File.ReadAllLines(readingsFile));
                             Send(stream, Encoding.ASCII.GetBytes("putmdata"));
-                            if (drop)
+                            if (drop || close)
                             {
                                 Send(stream, block.Take(block.Length / 2).ToArray());
-                                while (stream.ReadByte() >= 0) { }
+                                while (drop && stream.ReadByte() >= 0) { }
                                 return;
                             }
                             Send(stream, block);

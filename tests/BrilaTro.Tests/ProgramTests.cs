@@ -146,18 +146,26 @@ namespace BrilaTro.Tests
         }
 
         [Fact]
-        public void DeviceSearch_Cancel_LeavesTheSavedListUnchanged()
+        public void DeviceSearch_BackDuringTheQueryThenCancel_LeavesTheSavedListUnchanged()
         {
             using (Meter scan = new Meter(ScanAddress, "Lactate Scout Plus", "0012326107305", ""))
+            using (Meter lab = new Meter(LabAddress, "BrilaTro BT Adapter", "0004125108412", ""))
                 Host.Gui(() =>
                 {
-                    Host.Radio("Microsoft", scan.DeviceLine);
-                    string saved = Entry(LabAddress, "0004125108", 8, "4.12");
-                    Host.Saved("", LabAddress, saved);
+                    Host.Radio("Microsoft", scan.DeviceLine, lab.DeviceLine);
+                    string saved = Entry(LabAddress, "0004125108", 8, "4.10");
+                    Host.Saved("", "", saved);
                     using (new Dialogs(DialogResult.OK).On<FormDeviceWizard>(wizard =>
                     {
                         Next(wizard, 2);
-                        Host.Get<Button>(Host.Get<Wizard>(wizard, "wizard1"), "CancelButton").PerformClick();
+                        Wizard control = Host.Get<Wizard>(wizard, "wizard1");
+                        LabelX state = Host.Get<LabelX>(wizard, "labelXState");
+                        Host.Pump(() => state.Text.StartsWith(Strings.Connecting_with_device));
+                        Host.Get<Button>(control, "BackButton").PerformClick();
+                        // The query goes on with the device it has begun; the wizard must not
+                        // finish by itself afterwards.
+                        Host.Pump(() => wizard.DialogResult == DialogResult.OK, 7);
+                        Host.Get<Button>(control, "CancelButton").PerformClick();
                     }))
                     using (FormMain form = new FormMain())
                     {
@@ -265,6 +273,7 @@ namespace BrilaTro.Tests
         [Theory]
         [InlineData("--bad-crc", "CRC_Error")]
         [InlineData("--drop", "Transfer_Error")]
+        [InlineData("--close", "Transfer_Error")]
         public void Receive_WrongChecksumOrDroppedConnection_ShowsTheError_AndWritesNothing(string flag, string error)
         {
             using (Meter meter = new Meter(LabAddress, "BrilaTro BT Adapter", "0004125108412", Reading(1, "2.1"), flag))

@@ -208,9 +208,9 @@ namespace BrilaTro.LSDataLink.Communication
         public static BluetoothDeviceInfo[] DiscoverDevices()
         {
             // Uses its own client so the inquiry does not touch btClient; DiscoverDevices blocks
-            // the calling thread until the inquiry ends.
-            BluetoothClient BTClient = new BluetoothClient(); 
-            return BTClient.DiscoverDevices();
+            // the calling thread until the inquiry ends, and the client is closed afterwards.
+            using (BluetoothClient BTClient = new BluetoothClient())
+                return BTClient.DiscoverDevices();
         }
 
 
@@ -288,7 +288,8 @@ namespace BrilaTro.LSDataLink.Communication
             }
 
             // A fresh client for each attempt, so authentication settings from an earlier attempt
-            // do not carry over.
+            // do not carry over; the earlier client is closed first.
+            btClient.Close();
             btClient = new BluetoothClient();
             // Pairing depends on the reported name. "BrilaTro BT Adapter" only sends a pairing
             // request with PIN "0000"; every other name, under the Widcomm stack, also turns on
@@ -357,7 +358,7 @@ namespace BrilaTro.LSDataLink.Communication
             catch (SocketException ex)
             {
                 // Listeners see ConnectError first, and NewBluetoothClient then adds Disconnecting
-                // and Disconnected. Only SocketException is caught here.
+                // and Disconnected. Only SocketException is reported here.
                 if (BTStateChanged != null) BTStateChanged(new BluetoothPCEventState(slDeviceInfo,
                                                 BluetoothPCState.ConnectError, 0));
 
@@ -366,6 +367,13 @@ namespace BrilaTro.LSDataLink.Communication
                 NewBluetoothClient();
                 disconnecting = false;
                 return (false);
+            }
+            catch (Exception)
+            {
+                // Any other exception, such as from a client that a concurrent Disconnect closed,
+                // goes on to the caller with connecting cleared, so a later Connect goes ahead.
+                connecting = false;
+                throw;
             }
                 
         }
@@ -395,8 +403,10 @@ namespace BrilaTro.LSDataLink.Communication
                 if (btClient.Client.Connected == true)
                 {
                     // Starts a non-blocking socket disconnect; the Completed handler then does the
-                    // one-second pause and the rebuild.
-                    btClient.Client.DisconnectAsync(myAsyncEventArgs);
+                    // one-second pause and the rebuild. A disconnect that completes at once raises
+                    // no Completed event, so the handler is called here.
+                    if (!btClient.Client.DisconnectAsync(myAsyncEventArgs))
+                        myAsyncEventArgs_Completed(this, myAsyncEventArgs);
                 }
 
             }
@@ -479,6 +489,7 @@ namespace BrilaTro.LSDataLink.Communication
                 return;
             }
 
+            btClient.Close();
             btClient = new BluetoothClient();
             try
             {
@@ -553,9 +564,9 @@ namespace BrilaTro.LSDataLink.Communication
 
             catch (SocketException ex)
             {
-                // Only SocketException is caught. Other exceptions end DoWork, BackgroundWorker
-                // hands them to RunWorkerCompleted in e.Error, and ConnectionThreadCompleted is
-                // still raised.
+                // Only SocketException is reported. Other exceptions clear connecting and end
+                // DoWork, BackgroundWorker hands them to RunWorkerCompleted in e.Error, and
+                // ConnectionThreadCompleted is still raised.
                 if (BTStateChanged != null) BTStateChanged(new BluetoothPCEventState(slDeviceInfo,
                                                 BluetoothPCState.ConnectError, 0));
                 connecting = false;
@@ -563,6 +574,11 @@ namespace BrilaTro.LSDataLink.Communication
                 NewBluetoothClient();
                 disconnecting = false;
                 return;
+            }
+            catch (Exception)
+            {
+                connecting = false;
+                throw;
             }
                 
         }
@@ -650,7 +666,11 @@ namespace BrilaTro.LSDataLink.Communication
                     // ReadTimeout throws IOException into the catch.
                     while (bytesRead < chars2Read)
                     {
-                        bytesRead += networkStream.Read(readBuffer, bytesRead, chars2Read-bytesRead);
+                        int read = networkStream.Read(readBuffer, bytesRead, chars2Read-bytesRead);
+                        // A read of 0 bytes means the meter closed the link.
+                        if (read == 0)
+                            throw new Exception("keine Verbindung");
+                        bytesRead += read;
                     }
 
                     // Decodes all 255 buffer bytes: the reply fills the first chars2Read positions
@@ -720,9 +740,9 @@ namespace BrilaTro.LSDataLink.Communication
         {
             // Sends sendString, then after 20 ms sendString2 (an empty string sends nothing), and
             // reads exactly compareString.Length bytes as the reply. Returns true only when that
-            // reply equals compareString. A missing connection or a read timeout gives false
-            // without a teardown here, although WriteString rebuilds the client itself on a write
-            // IOException.
+            // reply equals compareString. A missing connection, a closed link or a read timeout
+            // gives false without a teardown here, although WriteString rebuilds the client itself
+            // on a write IOException.
             int bytesRead = 0;
             int chars2Read = compareString.Length;
 
@@ -749,7 +769,10 @@ namespace BrilaTro.LSDataLink.Communication
                 {
                     // Same partial-read loop as in GetDeviceID; for "putmdata" it waits for 8
                     // bytes.
-                    bytesRead += networkStream.Read(readBuffer, bytesRead, chars2Read - bytesRead);
+                    int read = networkStream.Read(readBuffer, bytesRead, chars2Read - bytesRead);
+                    if (read == 0)
+                        throw new Exception("keine Verbindung");
+                    bytesRead += read;
                 }
                 receivedString = asciiEncoding.GetString(readBuffer);
                 
@@ -914,7 +937,10 @@ namespace BrilaTro.LSDataLink.Communication
 
                     while (bytesRead < chars2Read)
                     {
-                        bytesRead += networkStream.Read(binBuffer, bytesRead, chars2Read - bytesRead);
+                        int read = networkStream.Read(binBuffer, bytesRead, chars2Read - bytesRead);
+                        if (read == 0)
+                            throw new Exception("keine Verbindung");
+                        bytesRead += read;
 
                         // Progress uses integer division: after 1752 of 3504 bytes it is 50, and
                         // after 3504 it is 100.
