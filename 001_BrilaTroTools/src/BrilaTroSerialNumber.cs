@@ -133,10 +133,10 @@ namespace BrilaTro.Tools
             {
                 // Example: "0012303051" gives running number 123, batch 3, year 2005 and device
                 // type 1.
-                int runningNumber = int.Parse(s.Substring(0, 5));
-                int batchNumber = int.Parse(s.Substring(5, 2));
-                int year = int.Parse(s.Substring(7, 2)) + BrilaTroSerialNumber.YearMin;
-                string devTypeString = s.Substring(9, 1);
+                int runningNumber = int.Parse(s.Substring(0, RunningNumberLength));
+                int batchNumber = int.Parse(s.Substring(5, BatchNumberLength));
+                int year = int.Parse(s.Substring(7, YearLength)) + BrilaTroSerialNumber.YearMin;
+                string devTypeString = s.Substring(9, DeviceTypeLength);
                 // A digit parses to that numeric value even when no enum member has it. A member
                 // name of one letter also parses.
                 BrilaTroDeviceType devType = (BrilaTroDeviceType)Enum.Parse(typeof(BrilaTroDeviceType), devTypeString);
@@ -162,9 +162,9 @@ namespace BrilaTro.Tools
             // Reverses FromString: device type 1, year 2005, batch 3, running number 123 gives
             // "0012303051". The result is ten characters only when the device type value is a
             // single digit.
-            return     this.RunningNumber.ToString().PadLeft(5, '0')
-                      + this.BatchNumber.ToString().PadLeft(2, '0')
-                      + (this.Year - BrilaTroSerialNumber.YearMin).ToString().PadLeft(2, '0')
+            return     this.RunningNumber.ToString().PadLeft(RunningNumberLength, '0')
+                      + this.BatchNumber.ToString().PadLeft(BatchNumberLength, '0')
+                      + (this.Year - BrilaTroSerialNumber.YearMin).ToString().PadLeft(YearLength, '0')
                       + ((int)this.DeviceType);
         }
         #endregion
@@ -210,15 +210,13 @@ namespace BrilaTro.Tools
                 return result;
             }
 
-            int year = this.Year;
-            result = year.CompareTo(other.Year);
+            result = this.Year.CompareTo(other.Year);
             if (result != 0)
             {
                 return result;
             }
 
-            int batchNumber = this.BatchNumber;
-            result = batchNumber.CompareTo(other.BatchNumber);
+            result = this.BatchNumber.CompareTo(other.BatchNumber);
             if (result != 0)
             {
                 return result;

@@ -179,8 +179,8 @@ namespace BrilaTro.LSDataLink
 
                 // Example: 3 entries at Next and 5 now gives 2, which selects the plural text; 4
                 // entries would give 1 and the singular text.
-                int tempInt = (Settings.Default.BTDeviceList.Count - oldDevicesCount);
-                labelXState.InvokeIfRequired(new MethodInvoker(() => labelXState.Text = tempInt.ToString() + (tempInt > 1 ? Resources.Strings.New_devices_found : Resources.Strings.New_device_found) + Resources.Strings.Starting_device_query));
+                int newDevicesCount = (Settings.Default.BTDeviceList.Count - oldDevicesCount);
+                labelXState.InvokeIfRequired(new MethodInvoker(() => labelXState.Text = newDevicesCount.ToString() + (newDevicesCount > 1 ? Resources.Strings.New_devices_found : Resources.Strings.New_device_found) + Resources.Strings.Starting_device_query));
 
                 string[] splitString = { "," };
                 foreach (string item in Settings.Default.BTDeviceList)
@@ -214,10 +214,10 @@ namespace BrilaTro.LSDataLink
                 NewDevicesFound = true;
 
                 bool retry = false;
-                // A class rather than a local int, so the lambda that builds the retry text at 457
+                // A class rather than a local int, so the lambda that builds the retry text below
                 // reads the current count through the shared object.
-                MyStructClass structClass = new MyStructClass();
-                structClass.retryCount = 0;
+                RetryCounter retryCounter = new RetryCounter();
+                retryCounter.retryCount = 0;
 
                 // get id and type of each device !!
                 foreach (BrilaTroBluetoothDevice device in btDeviceList)
@@ -228,7 +228,7 @@ namespace BrilaTro.LSDataLink
                     // Both the retry flag and the count are reset for each device, so every device
                     // gets its own attempts.
                     retry = false;
-                    structClass.retryCount = 0;
+                    retryCounter.retryCount = 0;
                     labelXState.InvokeIfRequired(new MethodInvoker(() => labelXState.Text = Resources.Strings.Connecting_with_device + device.SLDeviceInfo.BtDeviceInfo.DeviceAddress.ToString()));
 
                     // At most two attempts per device. If the first fails, the count becomes 1 and
@@ -263,7 +263,7 @@ namespace BrilaTro.LSDataLink
                                         Resources.Strings.Connecting_failed));
                                 device.Disconnect();
                                 retry = true;
-                                structClass.retryCount++;
+                                retryCounter.retryCount++;
                             }
 
                         }
@@ -279,11 +279,11 @@ namespace BrilaTro.LSDataLink
                             labelXState.InvokeIfRequired(new MethodInvoker(() =>
                                 labelXState.Text = Resources.Strings.Connecting_with_device +
                                     device.SLDeviceInfo.BtDeviceInfo.DeviceAddress.ToString() +
-                                        Resources.Strings.Connecting_failed_retry + (structClass.retryCount + 1).ToString() + ")"));
+                                        Resources.Strings.Connecting_failed_retry + (retryCounter.retryCount + 1).ToString() + ")"));
                             retry = true;
-                            structClass.retryCount++;
+                            retryCounter.retryCount++;
                         }
-                    } while (retry && structClass.retryCount < 2);
+                    } while (retry && retryCounter.retryCount < 2);
 
                     // retry is still true only when both attempts failed.
                     if (retry)
@@ -335,7 +335,7 @@ namespace BrilaTro.LSDataLink
         /// Holds the per-device attempt count as a field of a reference type; see its use in the
         /// connection loop.
         /// </summary>
-        private class MyStructClass
+        private class RetryCounter
         {
             public int retryCount;
         }

@@ -741,7 +741,6 @@ namespace BrilaTro.LSDataLink
                         //       are no longer supported this way.
                         string bTAddress = deviceInfoField[0];        // e.g. "001054993687" for Bluetooth
                         // converting string to byte[]
-                        new ASCIIEncoding();
                         // Turns the 12 hex digits into six bytes in reverse order. For
                         // "001054993687" the first pair "00" goes to b[5] and the last pair "87"
                         // to b[0]. A string shorter than 12 characters throws in Substring.
@@ -786,8 +785,8 @@ namespace BrilaTro.LSDataLink
                     int rowNumber = -1;
                     for (int i = 0; i < superGridControlDeviceList.PrimaryGrid.Rows.Count; i++)
                     {
-                        DevComponents.DotNetBar.SuperGrid.GridCell ABC = superGridControlDeviceList.PrimaryGrid.GetCell(i, 1);
-                        if ((string)ABC.Value == Address)
+                        DevComponents.DotNetBar.SuperGrid.GridCell addressCell = superGridControlDeviceList.PrimaryGrid.GetCell(i, 1);
+                        if ((string)addressCell.Value == Address)
                         {
                             rowNumber = i;
                         }
@@ -941,7 +940,6 @@ namespace BrilaTro.LSDataLink
                 {
 					address = Properties.Settings.Default.RecentBTDeviceAddress;
                     // BT-Adresse im Format 0000000 auslesen
-                    new ASCIIEncoding();
                     byte[] b = new byte[6];
                     for (int i = 0; i < 6; i++)
                         b[6 - i - 1] = byte.Parse(address.Substring(i * 2, 2),
@@ -960,13 +958,13 @@ namespace BrilaTro.LSDataLink
                     // BT Deviceliste anhand gespeichertem Device auslesen
                     // splitten des gespeicherten Devices in BT Adresse, Device ID, Gerätetyp, Datum
                     string[] deviceInfoFields = null;
-                    char[] deviceInfoField = { ',' };
+                    char[] separator = { ',' };
                     // If the address is not in the list, the wrapper is kept with its type set to
                     // Undefined, and the status bar still treats the device as available.
                     bool boolDeviceFound = false;
                     foreach (string element in Properties.Settings.Default.BTDeviceList)
                     {
-                        deviceInfoFields = element.Split(deviceInfoField);
+                        deviceInfoFields = element.Split(separator);
                         if (deviceInfoFields[0] == address)
                         {
                             boolDeviceFound = true;
@@ -1008,11 +1006,11 @@ namespace BrilaTro.LSDataLink
       private bool UpdateDeviceState(BrilaTroDeviceInfo deviceInfo, DateTime connectionDate)
       {
           string[] deviceInfoFields;
-          char[] deviceInfoField = { ',' };
+          char[] separator = { ',' };
           foreach (string element in Properties.Settings.Default.BTDeviceList)
           {
-              deviceInfoFields = element.Split(deviceInfoField);
-              string bTAddress = "";
+              deviceInfoFields = element.Split(separator);
+              string newEntry = "";
               byte[] b = new byte[6];
               // Uses the same reversed hex parse as UpdateSuperGrid, so the comparison is made on
               // BluetoothAddress values and not on how the string is spelled.
@@ -1030,12 +1028,12 @@ namespace BrilaTro.LSDataLink
 
                   // The date and time use the current culture's short formats, so the stored text
                   // keeps only minutes and is parsed back by InitBTDevice with DateTime.Parse.
-                  bTAddress = deviceInfo.BtDeviceInfo.DeviceAddress + "," + deviceInfo.DeviceID + "," +
+                  newEntry = deviceInfo.BtDeviceInfo.DeviceAddress + "," + deviceInfo.DeviceID + "," +
                                                 ((byte)deviceInfo.SlDeviceType) + "," + deviceInfo.DeviceSWVersion + "," +
                                                 connectionDate.ToShortDateString() +
                                                 " " + connectionDate.ToShortTimeString();
 
-                  Properties.Settings.Default.BTDeviceList.Add(bTAddress);
+                  Properties.Settings.Default.BTDeviceList.Add(newEntry);
 
                   Properties.Settings.Default.Save();
 
@@ -1096,20 +1094,20 @@ namespace BrilaTro.LSDataLink
                     // WriteCSVFile returns how many rows it appended. Counts of 0, 1 and more get
                     // separate texts; for example, 7 gives "7" followed by the plural string.
                     int newCount = WriteCSVFile();
-                    string Text = "";
+                    string resultText = "";
                     if (newCount == 0)
                     {
-                        Text = Strings.No_new_measuring_values;
+                        resultText = Strings.No_new_measuring_values;
                     }
                     else if (newCount == 1)
                     {
-                        Text = Strings.One_new_measuring_value;
+                        resultText = Strings.One_new_measuring_value;
                     }
                     else
                     {
-                        Text = newCount.ToString() + Strings.N_new_measuring_values;
+                        resultText = newCount.ToString() + Strings.N_new_measuring_values;
                     }
-                    SetProgressBar(100, Text, 0);
+                    SetProgressBar(100, resultText, 0);
                     break;
                 // Ends a session: the device is disconnected, any pending request cleared and the
                 // receive button enabled again.
@@ -1372,7 +1370,6 @@ namespace BrilaTro.LSDataLink
                 for (int i = 0; i < superGridControlDeviceList.PrimaryGrid.Rows.Count; i++)
                 {
                     bTAddress = (string)superGridControlDeviceList.PrimaryGrid.GetCell(i, 1).Value;
-                    new ASCIIEncoding();
                     byte[] b = new byte[6];
                     for (int j = 0; j < 6; j++)
                         b[6 - j - 1] = byte.Parse(bTAddress.Substring(j * 2, 2),
@@ -1438,11 +1435,11 @@ namespace BrilaTro.LSDataLink
                 for (int i = 0; i < superGridControlDeviceList.PrimaryGrid.Rows.Count; i++)
                 {
                     superGridControlDeviceList.PrimaryGrid.SetSelectedRows(i, 1, false);
-                    DevComponents.DotNetBar.SuperGrid.GridCell ABC = superGridControlDeviceList.PrimaryGrid.GetCell(i, 4);
-                    if (DateTime.Parse((string)ABC.Value) > tempDate)
+                    DevComponents.DotNetBar.SuperGrid.GridCell lastConnectionCell = superGridControlDeviceList.PrimaryGrid.GetCell(i, 4);
+                    if (DateTime.Parse((string)lastConnectionCell.Value) > tempDate)
                     {
                         tempPos = i;
-                        tempDate = DateTime.Parse((string)ABC.Value);
+                        tempDate = DateTime.Parse((string)lastConnectionCell.Value);
                     }
                 }
 
@@ -1677,7 +1674,6 @@ namespace BrilaTro.LSDataLink
                     // retrieve column entry (bt-address)
                     string bTAddress = (string)superGridControlDeviceList.GetCell(e.GridCell.RowIndex, 1).Value;
                     // converting string to byte
-                    new ASCIIEncoding();
                     byte[] b = new byte[6];
                     for (int i = 0; i < 6; i++)
                         b[6 - i - 1] = byte.Parse(bTAddress.Substring(i * 2, 2),
@@ -1725,7 +1721,6 @@ namespace BrilaTro.LSDataLink
                     // retrieve column entry (bt-address)
                     string bTAddress = (string)superGridControlDeviceList.GetCell(e.GridCell.RowIndex, 1).Value;
                     // converting string to byte
-                    new ASCIIEncoding();
                     byte[] b = new byte[6];
                     for (int i = 0; i < 6; i++)
                         b[6 - i - 1] = byte.Parse(bTAddress.Substring(i * 2, 2),

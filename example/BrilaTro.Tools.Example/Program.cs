@@ -1,5 +1,5 @@
 /*
- * Example of the library BrilaTro.Tools: calls each of its jobs once and prints what they return.
+ * Example of the library BrilaTro.Tools: calls each of its parts once and prints what they return.
  *
  *   BrilaTro.Tools.Example <serial 1> <serial 2> <text> <hex>
  *

@@ -120,7 +120,7 @@ namespace MeterStandIn
                 EncodeRecord(line.Split(';')).CopyTo(block, index * RecordLength);
                 index++;
             }
-            ushort crc = new Crc16(0xA001).ComputeChecksum(block, Records * RecordLength);
+            ushort crc = new Crc16(Crc16.DefaultMask).ComputeChecksum(block, Records * RecordLength);
             if (badCrc)
                 crc ^= 0x5A5A;
             block[Records * RecordLength] = (byte)(crc & 0xFF);

@@ -1,5 +1,5 @@
 /*
- * One test for each job of the program, run through FormMain and its dialogs as a user runs them,
+ * One test for each task of the program, run through FormMain and its dialogs as a user runs them,
  * with the Bluetooth stand-in as the radio and meter stand-ins as the meters.
  */
 using System;

@@ -31,23 +31,23 @@ namespace BrilaTro.Tools.Types
         /// </summary>
         public static Vector2D<T> operator +(Vector2D<T> vectorA, Vector2D<T> vectorB)
         {
-            dynamic a = (dynamic)vectorA;
-            dynamic b = (dynamic)vectorB;
+            dynamic a = vectorA;
+            dynamic b = vectorB;
 
             return new Vector2D<T>(a.X + b.X, a.Y + b.Y);
         }
 
         public static Vector2D<T> operator -(Vector2D<T> vectorA, Vector2D<T> vectorB)
         {
-            dynamic a = (dynamic)vectorA;
-            dynamic b = (dynamic)vectorB;
+            dynamic a = vectorA;
+            dynamic b = vectorB;
 
             return new Vector2D<T>(a.X - b.X, a.Y - b.Y);
         }
 
         public static Vector2D<T> operator *(Vector2D<T> vector, T factor)
         {
-            dynamic a = (dynamic)vector;
+            dynamic a = vector;
 
             return new Vector2D<T>(a.X * factor, a.Y * factor);
         }

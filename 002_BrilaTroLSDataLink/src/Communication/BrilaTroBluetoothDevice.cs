@@ -908,7 +908,7 @@ namespace BrilaTro.LSDataLink.Communication
             ushort crcReceived = 0;
 
             ushort crcCalculated = 0;
-            Crc16 crc16 = new Crc16(0xA001);
+            Crc16 crc16 = new Crc16(Crc16.DefaultMask);
 
             try
             {
