@@ -8,5 +8,5 @@ M1=$!
 mono stubs/MeterStandIn/$BIN/MeterStandIn.exe 47002 0004125108412 stubs/sample/readings-2.txt &
 M2=$!
 if [ "$1" != "--no-radio" ]; then export BRILATRO_BT_DEVICES="$PWD/stubs/sample/devices.txt"; fi
-MONO_IOMAP=all xvfb-run -a -s "-screen 0 1024x768x24" mono 002_BrilaTroLSDataLink/src/$BIN/BrilaTro.LSDataLink.exe
+MONO_IOMAP=all xvfb-run -a -s "-screen 0 1024x768x24" mono src/BrilaTro.LSDataLink/$BIN/BrilaTro.LSDataLink.exe
 kill $M1 $M2
