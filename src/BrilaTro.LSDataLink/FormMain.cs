@@ -21,7 +21,6 @@ using BrilaTro.LSDataLink.Resources;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using BrilaTro.Tools;
 using BrilaTro.LSDataLink.Data;
 
